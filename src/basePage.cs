@@ -235,11 +235,12 @@ namespace Core.BaseForm
             NameValueCollection nvc = System.Web.HttpUtility.ParseQueryString(url.Query, Encoding.UTF8);
 
             // Dictionary.Add throws on a repeated key; ParseQueryString merges repeated names into
-            // one comma-joined value, so each key arrives once.
+            // one comma-joined value, so each key arrives once. A parameter without "=" gives a
+            // null key, which Dictionary.Add rejects, so it is skipped.
             Dictionary<string, string> param = new Dictionary<string, string>(nvc.Count);
             foreach (var key in nvc.AllKeys)
             {
-                param.Add(key, nvc.Get(key));
+                if (key != null) param.Add(key, nvc.Get(key));
             }
 
             QueryString = param;

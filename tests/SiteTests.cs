@@ -63,6 +63,7 @@ public class SiteTests : IClassFixture<Site>
     [InlineData("Modify.aspx?formStatus=edit", "Edit")]
     [InlineData("Modify.aspx", "New")]
     [InlineData("Modify.aspx?x=1&amp;formstatus=Edit", "Edit")]
+    [InlineData("Modify.aspx?foo&formStatus=Edit", "Edit")]
     public void OpeningAPageSetsFormStatusAndCallsProcPageLoad(string path, string status)
     {
         var page = Get(path);
