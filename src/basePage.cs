@@ -40,10 +40,10 @@ namespace Core.BaseForm
         {
             // Handlers are attached in the constructor so every derived page gets the shared
             // lifecycle steps without wiring them itself.
-            Page.Init += new EventHandler(Page_Init);
-            Page.Load += new EventHandler(Page_Load);
-            Page.PreRender += new EventHandler(Page_PreRender);
-            Page.PreRenderComplete += new EventHandler(Page_PreRenderComplete);
+            Page.Init += Page_Init;
+            Page.Load += Page_Load;
+            Page.PreRender += Page_PreRender;
+            Page.PreRenderComplete += Page_PreRenderComplete;
         }
 
         /// <summary>
