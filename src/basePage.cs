@@ -58,7 +58,7 @@ namespace Core.BaseForm
         {
             set { ViewState["Mod"] = value; }
             // Returns null both when nothing was stored and when the stored value is not a string.
-            get { return (ViewState["Mod"] != null) ? ViewState["Mod"] as string : null; }
+            get { return ViewState["Mod"] as string; }
         }
 
         /// <summary>
@@ -90,7 +90,7 @@ namespace Core.BaseForm
         {
             get
             {
-                return (Session["default_UserName"] != null) ? (Session["default_UserName"] as string) : null;
+                return Session["default_UserName"] as string;
             }
             set
             {
@@ -122,7 +122,7 @@ namespace Core.BaseForm
         {
             get
             {
-                return (Session["default_UnitNo"] != null) ? (Session["default_UnitNo"] as string) : null;
+                return Session["default_UnitNo"] as string;
             }
             set
             {
@@ -137,7 +137,7 @@ namespace Core.BaseForm
         {
             get
             {
-                return (Session["default_UnitName"] != null) ? (Session["default_UnitName"] as string) : null;
+                return Session["default_UnitName"] as string;
             }
             set
             {
@@ -152,7 +152,7 @@ namespace Core.BaseForm
         {
             get
             {
-                return (Session["SearchValue"] != null) ? ((Dictionary<String, String>)Session["SearchValue"]) : null;
+                return (Dictionary<String, String>)Session["SearchValue"];
             }
             set
             {
