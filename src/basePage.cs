@@ -206,12 +206,8 @@ namespace Core.BaseForm
             if (ex.InnerException != null)
             {
                 ex = ex.InnerException;
-                js += ex.Message.ToErrorMsg();
             }
-            else
-            {
-                js += ex.Message.ToErrorMsg();
-            }
+            js += ex.Message.ToErrorMsg();
 
             MyLibrary.JavaScriptExt.Alert(js);
         }
